@@ -42,6 +42,7 @@ namespace DravaVio {
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.Icon = ((System.Drawing.Icon)(a.GetObject("$this.Icon")));
             this.Location = new System.Drawing.Point(0, 0);
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "Fill It In";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
             this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.BrareTro_MouseUp);
