@@ -70,6 +70,13 @@ namespace DravaVio {
             this.CoordinatesHit = new int[Right, Bottom];
             this.Start();
             this.tmrFillTimer.Enabled = true;
+            this.SizeChanged += new System.EventHandler(this.BrareTro_SizeChanged);
+        }
+        private void BrareTro_SizeChanged(object sender, System.EventArgs e) {
+            this.PlayerTop.p_Gphc = CreateGraphics();
+            this.PlayerBot.p_Gphc = CreateGraphics();
+            this.CoordinatesHit = new int[Right, Bottom];
+            this.Start();
         }
         private void InitArray() {
             for (int a = 0; a < Height; a++) {
